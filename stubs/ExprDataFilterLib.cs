@@ -1,4 +1,4 @@
-// Stand-in for the host engine's COM interop assembly, which can't be had here.
+// Stand-in for the host engine's COM interop assembly.
 namespace Tekla.Structural.InteropAssemblies.ExprDataFilterLib
 {
     public enum ExprErrorType { }

@@ -1,4 +1,4 @@
-// Stand-in for the Windows-only task dialog library: a small replacement on Windows Forms.
+// Stand-in for the task dialog library, on Windows Forms.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -34,7 +34,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         {
             Label Label(string text) => new Label { Text = text, AutoSize = true };
             var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
-            panel.Controls.AddRange(new Control[] { new PictureBox { Image = SystemIcons.Error.ToBitmap(), SizeMode = PictureBoxSizeMode.AutoSize }, Label(InstructionText), Label(Text) });
+            panel.Controls.AddRange(new Control[] { new PictureBox { Image = SystemIcons.Error.ToBitmap() }, Label(InstructionText), Label(Text) });
             panel.Controls.AddRange(Controls.ToArray());
             panel.Controls.Add(Label(DetailsExpandedText));
             _form.Text = Caption;
@@ -42,14 +42,8 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
             _form.ShowDialog(Control.FromHandle(OwnerWindowHandle));
         }
 
-        public void Close(TaskDialogResult result)
-        {
-            _form.Close();
-        }
+        public void Close(TaskDialogResult result) => _form.Close();
 
-        public void Dispose()
-        {
-            _form.Dispose();
-        }
+        public void Dispose() => _form.Dispose();
     }
 }

@@ -9,12 +9,12 @@ using Xunit;
 
 public class ExpressoErrorMessageBoxTests
 {
+    private static readonly FieldInfo ErrorProc = typeof(ExpressoErrorMessageBox).GetField("_errorProc", BindingFlags.NonPublic | BindingFlags.Static);
     private readonly IExprErrorHandler _handler = new ExpressoErrorMessageBox();
     private Form _owner;
     private string _texts;
 
-    // Once the dialog opens: notes its owner and texts, then clicks the link, or closes it where that is null.
-    private void Pick(string link)
+    private void PickOrClose(string link)
     {
         var timer = new Timer { Enabled = true };
         timer.Tick += (sender, e) => {
@@ -40,8 +40,8 @@ public class ExpressoErrorMessageBoxTests
     [InlineData(null, 0)]
     public void ErrorProcReturnsThePickedCommand(string link, int expected)
     {
-        var proc = Marshal.GetDelegateForFunctionPointer(_handler.get_ErrorProc(), typeof(ExpressoErrorMessageBox).GetNestedType("ErrorProcedure", BindingFlags.NonPublic));
-        Pick(link);
+        var proc = Marshal.GetDelegateForFunctionPointer(_handler.get_ErrorProc(), ErrorProc.FieldType);
+        PickOrClose(link);
         Assert.Equal(expected, Convert.ToInt32(proc.DynamicInvoke(IntPtr.Zero, 0, 0u, null, null, null, 0)));
     }
 
@@ -49,18 +49,17 @@ public class ExpressoErrorMessageBoxTests
     public void ErrorShowsTheReportOwnedByTheHostWindow()
     {
         var host = new Form();
-        Pick("Continue");
-        _handler.Error(host.Handle.ToInt32(), 0, 7, "Division by zero", "The divisor is 0", "a = b / 0", 0);
+        PickOrClose("Continue");
+        _handler.Error(host.Handle.ToInt32(), 0, 7, "context", "description", "expression", 0);
         Assert.Same(host, _owner);
-        Assert.StartsWith("Error||Division by zero|The divisor is 0|", _texts);
-        Assert.EndsWith("|a = b / 0", _texts);
+        Assert.StartsWith("Error||context|description|", _texts);
+        Assert.EndsWith("|expression", _texts);
     }
 
     [Fact]
     public void SetErrorProcKeepsItOnNullAndReplacesItOtherwise()
     {
-        var field = typeof(ExpressoErrorMessageBox).GetField("_errorProc", BindingFlags.NonPublic | BindingFlags.Static);
-        var saved = field.GetValue(null);
+        var saved = ErrorProc.GetValue(null);
         try {
             var before = _handler.get_ErrorProc();
             int pointer = 0;
@@ -70,7 +69,7 @@ public class ExpressoErrorMessageBoxTests
             _handler.set_ErrorProc(ref pointer);
             Assert.NotEqual(before, _handler.get_ErrorProc());
         } finally {
-            field.SetValue(null, saved);
+            ErrorProc.SetValue(null, saved);
         }
     }
 }

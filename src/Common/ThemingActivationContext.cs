@@ -6,7 +6,6 @@ namespace Tekla.Structural.Tedds.Expresso.Dialogs.Common
 {
     public sealed class ThemingActivationContext : IDisposable
     {
-        // Created once per process; Mono on Linux has none.
         private static readonly IntPtr _context = Environment.OSVersion.Platform == PlatformID.Win32NT ? CreateContext() : IntPtr.Zero;
         private IntPtr _cookie;
 
@@ -26,17 +25,16 @@ namespace Tekla.Structural.Tedds.Expresso.Dialogs.Common
 
         private static IntPtr CreateContext()
         {
-            // Windows Forms' dll holds such a manifest as resource 101 (flag 8: ACTCTX_FLAG_RESOURCE_NAME_VALID).
+            // Windows Forms' dll holds a Common Controls 6 manifest as resource 101 (flag 8: ACTCTX_FLAG_RESOURCE_NAME_VALID).
             var actCtx = new ActCtx { Flags = 8, Source = typeof(Form).Assembly.Location, ResourceName = new IntPtr(101) };
             actCtx.Size = Marshal.SizeOf(actCtx);
             return CreateActCtxW(ref actCtx);
         }
 
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct ActCtx
         {
             public int Size, Flags;
-            public string Source;
+            [MarshalAs(UnmanagedType.LPWStr)] public string Source;
             public short ProcessorArchitecture, LangId;
             public IntPtr AssemblyDirectory, ResourceName, ApplicationName, Module;
         }
