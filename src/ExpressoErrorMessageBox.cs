@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Tekla.Structural.InteropAssemblies.ExprDataFilterLib;
-using Tekla.Structural.Tedds.Expresso.Dialogs;
 
 namespace Tekla.Structural.Tedds.Expresso.Dialogs
 {
