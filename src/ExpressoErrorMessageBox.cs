@@ -52,7 +52,7 @@ namespace Tekla.Structural.Tedds.Expresso.Dialogs
         {
             // Entered before the dialog is created so the task dialog gets the themed common
             // controls.
-            using (var ctx = new Common.ThemingActivationContext()) {
+            using (new Common.ThemingActivationContext()) {
                 using (var taskDialog = new TaskDialog()) 
                 {
                     taskDialog.OwnerWindowHandle = parent;
